@@ -1,7 +1,5 @@
-using Core.Workflow.Abstractions;
 using Core.Workflow.JsonDefinition;
 using Core.Workflow.Models;
-using Core.Workflow.Registry;
 using Newtonsoft.Json.Linq;
 using SMAP_Developer_Ver2.Helpers;
 using System;

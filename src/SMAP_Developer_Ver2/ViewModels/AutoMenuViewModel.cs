@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Core.APIInteract;
-using Core.Base;
 using Core.Models;
 using Core.JsonInteract;
 using Newtonsoft.Json;
@@ -288,6 +287,9 @@ namespace SMAP_Developer_Ver2.ViewModels
                     {
                         string? name = Convert.ToString(device);
                         _deviceAssignments[name] = deviceAssignment;
+                        string userDataFilePath = uiGenerate.GetUserDataFilePath(device.DeviceName, File.ReadAllText(FilePath));
+                        Directory.CreateDirectory(Path.GetDirectoryName(userDataFilePath));
+                        File.WriteAllText(userDataFilePath, JsonConvert.SerializeObject(deviceAssignment));
                     }
 
                     deviceIndex++;

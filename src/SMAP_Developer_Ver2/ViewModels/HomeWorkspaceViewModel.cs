@@ -14,7 +14,6 @@ using SMAP_Developer_Ver2.Views;
 using System.Security.Policy;
 using System.Threading;
 using System.Threading.Tasks;
-using SMAP_Developer_Ver2.Models;
 using Core.Models;
 using Core.APIInteract;
 using System.Windows.Input;

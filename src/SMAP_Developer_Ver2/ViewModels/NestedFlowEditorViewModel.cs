@@ -5,6 +5,7 @@ using Core.Workflow.JsonDefinition.BasicActions;
 using Core.Workflow.JsonDefinition.SubActions;
 using Core.Workflow.Models;
 using Newtonsoft.Json.Linq;
+using SMAP_Developer_Ver2.Helpers;
 using SMAP_Developer_Ver2.ViewComponent;
 using SMAP_Developer_Ver2.Views;
 using System;

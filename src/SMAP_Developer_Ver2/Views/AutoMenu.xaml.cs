@@ -53,6 +53,7 @@ namespace SMAP_Developer_Ver2.Views
 					_viewModel.ListDevices.Clear();
 				}
 				_viewModel.BackRequested -= ViewModel_BackRequested;
+				_viewModel.Cleanup();
 
 			}
 		}
