@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Configuration;
 using System.IO;
 using System.Text;
@@ -57,17 +56,7 @@ namespace Core.Utils
             }
             try
             {
-                var start = new ProcessStartInfo(ConfigurationManager.AppSettings["TesseractPath"], [file, "stdout"])
-                {
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                };
-                using var process = Process.Start(start);
-                var error = process.StandardError.ReadToEndAsync();
-                var text = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new InvalidOperationException($"tesseract failed: {error.Result.Trim()}");
+                var text = Encoding.UTF8.GetString(ExternalProgram.Run(ConfigurationManager.AppSettings["TesseractPath"], [file, "stdout"]));
                 return text.Trim();
             }
             finally
