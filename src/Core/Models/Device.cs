@@ -129,7 +129,10 @@ namespace Core.Models
                         break;
                     case Loop loop:
                         while (Holds(loop.Conditions, vars))
+                        {
+                            _running.Wait(token);
                             Execute(loop.NestedWorkflow, vars, token);
+                        }
                         break;
                     case Switch @switch:
                         if (@switch.Cases.TryGetValue(Resolve(@switch.Case, vars), out var chosen))
@@ -141,7 +144,9 @@ namespace Core.Models
             }
         }
 
-        private void Shell(params string[] command) => Adb.Run(DeviceName, ["shell", .. command]);
+        // adb joins the words into one line for the device's sh, so each is quoted to reach the command whole.
+        private void Shell(params string[] command) =>
+            Adb.Run(DeviceName, ["shell", .. command.Select(word => "'" + word.Replace("'", @"'\''") + "'")]);
 
         private (int X, int Y)? FindImage(string imageName) =>
             Screen.Find(Screen.Capture(DeviceName), Screen.Load(Path.Combine(Directory.GetCurrentDirectory(), "ImageCaptured", imageName)));

@@ -14,6 +14,7 @@ namespace Core.Utils
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                CreateNoWindow = true,
             };
             using var process = Process.Start(start);
             var error = process.StandardError.ReadToEndAsync();

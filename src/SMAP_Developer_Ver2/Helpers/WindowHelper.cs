@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 
@@ -10,6 +11,10 @@ namespace SMAP_Developer_Ver2.Helpers
 			foreach (var window in Application.Current.Windows.OfType<Window>().Where(w => w.Title == title).ToList())
 			{
 				window.Close();
+			}
+			foreach (var process in Process.GetProcesses().Where(p => p.MainWindowTitle == title))
+			{
+				process.CloseMainWindow();
 			}
 		}
 	}
