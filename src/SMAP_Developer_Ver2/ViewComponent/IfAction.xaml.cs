@@ -109,7 +109,7 @@ namespace SMAP_Developer_Ver2.ViewComponent
             if (_ifAction != null)
             {
                 var nestedFlowEditor = new Views.NestedFlowEditor(_ifAction, "Default", _ifAction.WorkflowModel);
-                nestedFlowEditor.Show();
+                nestedFlowEditor.ShowDialog();
 
                 _ifAction.UpdateCasesInPayload();
             }
