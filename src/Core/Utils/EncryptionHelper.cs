@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Versioning;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -6,17 +7,11 @@ namespace Core.Utils
 {
     public static class EncryptionHelper
     {
-        private static readonly byte[] Key = SHA256.HashData(Encoding.UTF8.GetBytes("SMAP_Developer_Ver2"));
-
+        // Windows keeps the key for the signed-in user (DPAPI), so it is in neither the program nor its files.
+        [SupportedOSPlatform("windows")]
         public static string EncryptString(string plainText)
         {
-            using var aes = Aes.Create();
-            aes.Key = Key;
-            byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), aes.IV);
-            byte[] result = new byte[aes.IV.Length + cipher.Length];
-            aes.IV.CopyTo(result, 0);
-            cipher.CopyTo(result, aes.IV.Length);
-            return Convert.ToBase64String(result);
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(plainText), null, DataProtectionScope.CurrentUser));
         }
     }
 }
