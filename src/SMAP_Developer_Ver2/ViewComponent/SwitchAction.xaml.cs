@@ -146,8 +146,7 @@ public partial class SwitchAction : INotifyPropertyChanged
                 // First approach: Try to get from DataContext
                 if (DataContext != null)
                 {
-                    var wfc = DataContext;
-                    var foundGlobalVariables = FindGlobalVariablesInObject(wfc);
+                    var foundGlobalVariables = FindGlobalVariablesInObject(DataContext);
                     if (foundGlobalVariables != null)
                     {
                         GlobalVariables = foundGlobalVariables;
@@ -164,8 +163,8 @@ public partial class SwitchAction : INotifyPropertyChanged
 
                     if (parent is FrameworkElement element && element.DataContext != null)
                     {
-                        var wfc = element.DataContext;
-                        var foundGlobalVariables = FindGlobalVariablesInObject(wfc);
+                        var context = element.DataContext;
+                        var foundGlobalVariables = FindGlobalVariablesInObject(context);
                         if (foundGlobalVariables != null)
                         {
                             GlobalVariables = foundGlobalVariables;
@@ -173,7 +172,7 @@ public partial class SwitchAction : INotifyPropertyChanged
                         }
 
                         // Try to find WorkflowModel
-                        var workflowModel = FindWorkflowModelInObject(wfc);
+                        var workflowModel = FindWorkflowModelInObject(context);
                         if (workflowModel != null && workflowModel.GlobalVariables != null && workflowModel.GlobalVariables.Count > 0)
                         {
                             GlobalVariables = workflowModel.GlobalVariables;
@@ -182,8 +181,8 @@ public partial class SwitchAction : INotifyPropertyChanged
                     }
                     else if (parent is Window window && window.DataContext != null)
                     {
-                        var wfc = window.DataContext;
-                        var foundGlobalVariables = FindGlobalVariablesInObject(wfc);
+                        var context = window.DataContext;
+                        var foundGlobalVariables = FindGlobalVariablesInObject(context);
                         if (foundGlobalVariables != null)
                         {
                             GlobalVariables = foundGlobalVariables;
@@ -191,7 +190,7 @@ public partial class SwitchAction : INotifyPropertyChanged
                         }
                         
                         // Try to find WorkflowModel
-                        var workflowModel = FindWorkflowModelInObject(wfc);
+                        var workflowModel = FindWorkflowModelInObject(context);
                         if (workflowModel != null && workflowModel.GlobalVariables != null && workflowModel.GlobalVariables.Count > 0)
                         {
                             GlobalVariables = workflowModel.GlobalVariables;

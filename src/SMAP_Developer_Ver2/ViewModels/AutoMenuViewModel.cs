@@ -322,8 +322,8 @@ namespace SMAP_Developer_Ver2.ViewModels
             var (backupJson, userDataNode, workingJson,jsonString) = uiGenerate.LoadAndParseJson(FilePath);
             if (userDataNode == null)
             {
-                Dialog dade = new Dialog("Invalid JSON format");
-                dade.ShowDialog();
+                Dialog dialog = new Dialog("Invalid JSON format");
+                dialog.ShowDialog();
                 return;
             }
 

@@ -305,16 +305,16 @@ namespace SMAP_Developer_Ver2.ViewModels
 
             WorkflowModel.UserData.Clear();
 
-            foreach (var variable in UserDatas)
+            foreach (var userData in UserDatas)
             {
-                WorkflowModel.UserData.Add(variable);
+                WorkflowModel.UserData.Add(userData);
             }
 
             WorkflowModel.WorkFlow.Clear();
 
-            foreach (var variable in ListAction)
+            foreach (var action in ListAction)
             {
-                WorkflowModel.WorkFlow.Add(variable);
+                WorkflowModel.WorkFlow.Add(action);
             }
 
             string jsonData = WorkflowModel.ToJson();
@@ -340,11 +340,11 @@ namespace SMAP_Developer_Ver2.ViewModels
             GlobalVariables.Add(new GlobalVariables(key, value));
         }
 
-        private void ExecuteRemoveUserData(UserData variable)
+        private void ExecuteRemoveUserData(UserData userData)
         {
-            if (variable != null && UserDatas.Contains(variable))
+            if (userData != null && UserDatas.Contains(userData))
             {
-                UserDatas.Remove(variable);
+                UserDatas.Remove(userData);
             }
         }
 
@@ -353,9 +353,9 @@ namespace SMAP_Developer_Ver2.ViewModels
             string key = "New Input";
             string value = "Text";
             UserDatas.Add(new UserData(key, value));
-            foreach (var VARIABLE in UserDatas)
+            foreach (var userData in UserDatas)
             {
-                Console.WriteLine(VARIABLE);
+                Console.WriteLine(userData);
             }
         }
 

@@ -182,9 +182,9 @@ namespace SMAP_Developer_Ver2.ViewModels
 				// If still empty, copy from parent workflow
 				if (GlobalVariables.Count == 0 && parentWorkflow?.GlobalVariables != null && parentWorkflow.GlobalVariables.Count > 0)
 				{
-					foreach (var globl in parentWorkflow.GlobalVariables)
+					foreach (var variable in parentWorkflow.GlobalVariables)
 					{
-						NestedWorkflow.GlobalVariables.Add(globl);
+						NestedWorkflow.GlobalVariables.Add(variable);
 					}
 				}
 			}

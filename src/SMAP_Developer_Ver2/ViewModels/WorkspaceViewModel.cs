@@ -33,11 +33,11 @@ namespace SMAP_Developer_Ver2.ViewModels
         {
             HomeCommand = new RelayCommand(OnHomeExecuted);
             ExitCommand = new RelayCommand(OnExitExecuted);
-            AboutCommand = new RelayCommand(OnRelayExecuted);
+            AboutCommand = new RelayCommand(OnAboutExecuted);
 			OnHomeExecuted();
 		}
 
-        private void OnRelayExecuted()
+        private void OnAboutExecuted()
         {
             AboutWorkspace about = new AboutWorkspace();
             CurrentContent = about;
