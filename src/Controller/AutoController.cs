@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.Models;
-using Console = System.Console;
 
 namespace SMAP_Developer_Ver2.Controller;
 

@@ -65,7 +65,7 @@ namespace SMAP_Developer_Ver2.ViewModels
 
             BackUpFilePath = FilePath;
 
-            _importExcel = new ImportExcel(); ;
+            _importExcel = new ImportExcel();
 
             _timerCheckDevices = new Timer(TimerCheckDevicesTick, null, 0, 30000);
         }
@@ -188,7 +188,7 @@ namespace SMAP_Developer_Ver2.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine($"Error loading file: {ex.Message}", "File Load Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    Console.WriteLine($"Error loading file: {ex.Message}");
                 }
             }
         }
@@ -353,8 +353,8 @@ namespace SMAP_Developer_Ver2.ViewModels
 
                 // Compare original userDataNode with savedUserData
                 var userDataNodeObj = userDataNode["UserData"] as JObject;
-                bool areEqual = userDataNodeObj == null ? new List<string>().Any()
-                    : uiGenerate.AreJObjectsEqual(userDataNodeObj, savedUserData).equal;
+                bool areEqual = userDataNodeObj != null
+                    && uiGenerate.AreJObjectsEqual(userDataNodeObj, savedUserData).equal;
 
                 // If user didn't modify data body, load saved data
                 if (areEqual && savedUserData.HasValues)
@@ -406,13 +406,13 @@ namespace SMAP_Developer_Ver2.ViewModels
         private void PauseDevice(Device? device)
         {
             if(device == null) return;
-            device?.PauseAuto();
+            device.PauseAuto();
         }
 
         private void ResumeDevice(Device? device)
         {
             if (device == null) return;
-            device?.ResumeAuto();
+            device.ResumeAuto();
         }
 
         internal void StopDevice(Device? device)
@@ -478,7 +478,7 @@ namespace SMAP_Developer_Ver2.ViewModels
                     WindowStyle = ProcessWindowStyle.Normal,
                     WorkingDirectory = appPath.FullName
                 };
-                var process = Process.Start(processInfo);
+                Process.Start(processInfo);
             }
             catch (Exception ex)
             {

@@ -164,8 +164,7 @@ namespace SMAP_Developer_Ver2.ViewModels
 				throw new ArgumentException("Parent action must be Loop or If with a valid selected case.");
 			}
 
-			// 🔹 Properly initialize `GlobalVariables`
-			// Proper GlobalVariables Initialization
+			// Properly initialize `GlobalVariables`
 			if (parentWorkflow != null && NestedWorkflow.GlobalVariables.Count == 0)
 			{
 				NestedWorkflow.ParseWorkflow(NestedWorkflow.ToJson(), true, parentWorkflow);
@@ -173,7 +172,7 @@ namespace SMAP_Developer_Ver2.ViewModels
 			// Properly initialize `GlobalVariables` from parent or sub-workflow
 			if (parentWorkflow != null && parentWorkflow.GlobalVariables != null && parentWorkflow.GlobalVariables.Count > 0)
 			{
-				GlobalVariables = parentWorkflow.GlobalVariables; // 🔹 Pass down from parent
+				GlobalVariables = parentWorkflow.GlobalVariables; // Pass down from parent
 			}
 			else
 			{
